@@ -518,11 +518,14 @@ namespace J2N.Text
         public void InsertInternal(int index, StringBuilder? value) => InsertInternal(index, value, 0, value?.Length ?? 0);
 
         /// <summary>
-        /// A <c>null</c> <paramref name="value"/> inserts nothing.
+        /// A <c>null</c> <paramref name="value"/> inserts nothing; <paramref name="index"/> is checked still.
         /// </summary>
-        /// <exception cref="ArgumentOutOfRangeException">The range is not within <paramref name="value"/>.</exception>
+        /// <exception cref="ArgumentOutOfRangeException"><paramref name="index"/> is less than zero or greater than
+        /// <see cref="Length"/>, or the range is not within <paramref name="value"/>.</exception>
         public void InsertInternal(int index, StringBuilder? value, int startIndex, int count)
         {
+            if ((uint)index > (uint)length)
+                ThrowHelper.ThrowArgumentOutOfRangeException(ExceptionArgument.index);
             if (value is null)
                 return;
             CheckRange(value.Length, startIndex, count);
@@ -553,10 +556,13 @@ namespace J2N.Text
         }
 
         /// <summary>
-        /// A <c>null</c> <paramref name="value"/> inserts nothing.
+        /// A <c>null</c> <paramref name="value"/> inserts nothing; <paramref name="index"/> is checked still.
         /// </summary>
+        /// <exception cref="ArgumentOutOfRangeException"><paramref name="index"/> is less than zero or greater than <see cref="Length"/>.</exception>
         public void InsertInternal(int index, StringBuilder? value, int repeatCount)
         {
+            if ((uint)index > (uint)length)
+                ThrowHelper.ThrowArgumentOutOfRangeException(ExceptionArgument.index);
             if (value is not null)
                 InsertInternal(index, value.ToString().AsSpan(), repeatCount);
         }

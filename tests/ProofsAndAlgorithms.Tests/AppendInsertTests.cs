@@ -119,6 +119,8 @@ namespace ProofsAndAlgorithms.Tests
             Assert.Throws<ArgumentOutOfRangeException>(() => b.Append(new[] { 'a' }, -1, 1));
             Assert.Throws<ArgumentOutOfRangeException>(() => b.Append(new StringBuilder("ab"), 1, 2));
             Assert.Throws<ArgumentOutOfRangeException>(() => b.Insert(0, new StringBuilder("ab"), 0, 3));
+            Assert.Throws<ArgumentOutOfRangeException>(() => b.Insert(4, (StringBuilder?)null));
+            Assert.Throws<ArgumentOutOfRangeException>(() => b.Insert(-1, (StringBuilder?)null, 2));
             Assert.Throws<ArgumentNullException>(() => b.Append((string?)null, 0, 1));
             Assert.Throws<ArgumentNullException>(() => b.Append((char[]?)null, 1, 0));
             Assert.Throws<ArgumentNullException>(() => b.Append((StringBuilder?)null, 0, 1));
