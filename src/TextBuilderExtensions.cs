@@ -460,10 +460,7 @@ namespace J2N.Text
             // and then the empty default memory is returned.
             if (text is null)
             {
-                Index startIndex = range.Start;
-                Index endIndex = range.End;
-
-                if (!startIndex.Equals(Index.Start) || !endIndex.Equals(Index.Start)) ThrowHelper.ThrowArgumentNullException(ExceptionArgument.text);
+                if (!range.Start.Equals(Index.Start) || !range.End.Equals(Index.Start)) ThrowHelper.ThrowArgumentNullException(ExceptionArgument.text);
 
                 return default;
             }
@@ -698,10 +695,7 @@ namespace J2N.Text
             // Index.Start. The range is never resolved against a length in that case.
             if (text is null)
             {
-                Index startIndex = range.Start;
-                Index endIndex = range.End;
-
-                if (!startIndex.Equals(Index.Start) || !endIndex.Equals(Index.Start)) ThrowHelper.ThrowArgumentNullException(ExceptionArgument.text);
+                if (!range.Start.Equals(Index.Start) || !range.End.Equals(Index.Start)) ThrowHelper.ThrowArgumentNullException(ExceptionArgument.text);
 
                 return default;
             }
